@@ -268,8 +268,14 @@ namespace PollControl
                 {
                     _IsOpen = value;
                     OnPropertyChanged("IsOpen");
+                    OnPropertyChanged("PollStateText");
                 }
             }
+        }
+
+        public string PollStateText
+        {
+            get { return LocalizedStringProvider.GetString(IsOpen ? "PollOpen" : "PollClosed"); }
         }
 
         public bool ShowResults
@@ -307,8 +313,14 @@ namespace PollControl
                 {
                     _ResultsAvailableToAll = value;
                     OnPropertyChanged("ResultsAvailableToAll");
+                    OnPropertyChanged("ResultsVisibilityText");
                 }
             }
+        }
+
+        public string ResultsVisibilityText
+        {
+            get { return LocalizedStringProvider.GetString(ResultsAvailableToAll ? "ResultsAvailableToAll" : "ResultsAvailableToPresenters"); }
         }
 
         public bool ShowResultsStatusBar

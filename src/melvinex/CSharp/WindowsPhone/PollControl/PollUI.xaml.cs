@@ -528,11 +528,5 @@ namespace PollControl
 
     }
 
-    public class ColorGradiant  // to be able to use in Xaml
-    {
-        public Color Top;
-        public Color Bottom;
-    }
-
     
 }

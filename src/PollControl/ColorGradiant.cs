@@ -1,0 +1,10 @@
+using System.Windows.Media;
+
+namespace PollControl
+{
+    public class ColorGradiant  // to be able to use in Xaml
+    {
+        public Color Top;
+        public Color Bottom;
+    }
+}
