@@ -119,6 +119,7 @@ namespace PollControl
             if (bpNew != null)
             {
                 bpNew.PropertyChanged += pui.OnPropertyChanged;
+                pui.DoUpdateTotal();
                 if (bpNew.ShowEditor)
                 {
                     pui.DoShowEditor();
@@ -210,6 +211,8 @@ namespace PollControl
         private void DoUpdateTotal()
         {
             BasePollViewModel bp = this.DataContext as BasePollViewModel;
+            if (bp == null)
+                return;
             var format = (string)(LocalizedStringConverter.Instance.Convert(null, null, "TotalResponses", null));
             ResponsesLabel.Text = String.Format(System.Globalization.CultureInfo.InvariantCulture, format, bp.Total);
         }
