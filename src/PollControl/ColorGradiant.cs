@@ -4,7 +4,7 @@ namespace PollControl
 {
     public class ColorGradiant  // to be able to use in Xaml
     {
-        public Color Top;
-        public Color Bottom;
+        public Color Top { get; set; }
+        public Color Bottom { get; set; }
     }
 }
