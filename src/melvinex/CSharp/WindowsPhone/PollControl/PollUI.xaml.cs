@@ -90,7 +90,7 @@ namespace PollControl
         {
             get
             {
-                return (object)GetValue(_DataContextProperty);
+                return GetValue(_DataContextProperty);
             }
             set
             {
