@@ -169,22 +169,20 @@ namespace PollControl
 
         private void DoShowEditor()
         {
+            _choiceBoxes.Clear();
+            m_elementChanged = false;
+            BasePollViewModel bp = DataContext as BasePollViewModel;
+            if (bp.ShowEditor == true)
             {
-                _choiceBoxes.Clear();
-                m_elementChanged = false;
-                BasePollViewModel bp = DataContext as BasePollViewModel;
-                if (bp.ShowEditor == true)
-                {
-                    EditorPane.Visibility = Visibility.Visible;
-                    this.PollQuestion.Focus();
-                }
-                else
-                {
-                    EditorPane.Visibility = Visibility.Collapsed;
-                }
-
-                EnableOKIfPollValid(null, null);
+                EditorPane.Visibility = Visibility.Visible;
+                this.PollQuestion.Focus();
             }
+            else
+            {
+                EditorPane.Visibility = Visibility.Collapsed;
+            }
+
+            EnableOKIfPollValid(null, null);
         }
 
         // This is public so that the view referencing this code can call DoShowResults() directly.
@@ -232,46 +230,44 @@ namespace PollControl
 
         private void EnableOKIfPollValid(object sender, TextChangedEventArgs e)
         {
+            // If something is wrong, turn it back off.
+            EditOKButton.IsEnabled = false;
+
+            // Get the viewmodel view so we can check the original values against the current ones.
+            BasePollViewModel bp = DataContext as BasePollViewModel;
+            if (bp == null)
+                return;
+
+            if (bp.ShowTitleBox && PollName.Text.IsBlank())
+                return;
+
+            if (PollQuestion.Text.IsBlank())
+                return;
+
+            if (m_elementChanged == false)
+                return;
+
+            int nChoices = _choiceBoxes.Count(c => !c.Text.IsBlank());
+            if (nChoices < 2)
             {
-                // If something is wrong, turn it back off.
-                EditOKButton.IsEnabled = false;
+                return;
+            }
+            
+            bool changed = false;
+            if (PollQuestion.Text != bp.QuestionBeforeEdit)
+            {
+                changed = true;
+            }
 
-                // Get the viewmodel view so we can check the original values against the current ones.
-                BasePollViewModel bp = DataContext as BasePollViewModel;
-                if (bp == null)
-                    return;
-
-                if (bp.ShowTitleBox && PollName.Text.IsBlank())
-                    return;
-
-                if (PollQuestion.Text.IsBlank())
-                    return;
-
-                if (m_elementChanged == false)
-                    return;
-
-                int nChoices = _choiceBoxes.Count(c => !c.Text.IsBlank());
-                if (nChoices < 2)
-                {
-                    return;
-                }
-                
-                bool changed = false;
-                if (PollQuestion.Text != bp.QuestionBeforeEdit)
+            for (int i = 0; i < _choiceBoxes.Count; i++)
+            {
+                if (bp.ChoiceTextsBeforeEdit[i] != _choiceBoxes[i].Text)
                 {
                     changed = true;
                 }
-
-                for (int i = 0; i < _choiceBoxes.Count; i++)
-                {
-                    if (bp.ChoiceTextsBeforeEdit[i] != _choiceBoxes[i].Text)
-                    {
-                        changed = true;
-                    }
-                }
-
-                EditOKButton.IsEnabled = changed;
             }
+
+            EditOKButton.IsEnabled = changed;
         }
 
 
